@@ -20,6 +20,25 @@ namespace smartfind.My
         }
     }
 }
+namespace smartfind.My
+{
+    [global::Microsoft.VisualBasic.HideModuleName, global::System.CodeDom.Compiler.GeneratedCode("MyTemplate", "8.0.0.0")]
+    [global::Microsoft.VisualBasic.CompilerServices.StandardModule]
+    internal sealed class MyProject
+    {
+        private static readonly MyApplication m_AppObject = new MyApplication();
+
+        [global::System.ComponentModel.Design.HelpKeyword("My.Application")]
+        internal static MyApplication Application
+        {
+            [global::System.Diagnostics.DebuggerHidden]
+            get
+            {
+                return m_AppObject;
+            }
+        }
+    }
+}
 namespace smartfind
 {
     [global::Microsoft.VisualBasic.CompilerServices.StandardModule]
