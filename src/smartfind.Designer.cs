@@ -431,6 +431,7 @@ namespace smartfind
                 {
                     myFile = new System.IO.StreamReader(arg_FileName);
                     strBody = myFile.ReadToEnd();
+                    myFile.Close();
                     strBody = strBody.ToLowerInvariant();
                     foreach (object strLine in (System.Collections.IEnumerable)oDict)
                     {
@@ -463,13 +464,12 @@ namespace smartfind
                             }
                         }
                     }
-
-                    myFile.Close();
                 }
                 else
                 {
                     myFile = new System.IO.StreamReader(arg_FileName);
                     strBody = myFile.ReadToEnd();
+                    myFile.Close();
                     strBody = strBody.ToLowerInvariant();
                     if (arg_Text.ToString().StartsWith("*"))
                     {
@@ -491,8 +491,6 @@ namespace smartfind
                             Log(MakeFilePath(arg_FileName) + " n." + nFound.ToString() + " FOUND String " + arg_Text.ToString());
                         }
                     }
-
-                    myFile.Close();
                 }
             }
             catch (global::System.Exception ex)
