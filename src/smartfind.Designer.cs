@@ -70,7 +70,7 @@ namespace smartfind
         private static string opzBig;
         private const int MaxDimFile = 2;
         private static long conta = 0L;
-        private static int opzBigValue = 0;
+        private static int opzBigValue = MaxDimFile;
         private static int opzThread = 3;
         private static string strOggi;
         private static string[] arOpz;
@@ -163,7 +163,7 @@ namespace smartfind
                                             opzBigValue = 2;
                                         else if (global::Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(arOpz[1]) > 0)
                                             opzBigValue = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(arOpz[1]);
-                                        FileMax = checked(opzBigValue * 1024000);
+                                        FileMax = checked(opzBigValue * 1024000L);
                                     }
 
                                     break;
@@ -230,6 +230,7 @@ namespace smartfind
                 System.Console.WriteLine(ex.Message);
                 System.Console.WriteLine(" ");
                 System.Console.WriteLine(ex.InnerException);
+                return;
             }
 
             Log("Processing DIR: " + strPath);
@@ -439,7 +440,7 @@ namespace smartfind
                         if (StrToFind.StartsWith("*"))
                         {
                             Pattern = StrToFind.Substring(1);
-                            re = new System.Text.RegularExpressions.Regex(Pattern);
+                            re = new System.Text.RegularExpressions.Regex(Pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                             if (re.IsMatch(strBody))
                             {
                                 bolResult = true;
@@ -474,7 +475,7 @@ namespace smartfind
                     if (arg_Text.ToString().StartsWith("*"))
                     {
                         Pattern = arg_Text.ToString().Substring(1);
-                        re = new System.Text.RegularExpressions.Regex(Pattern);
+                        re = new System.Text.RegularExpressions.Regex(Pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         if (re.IsMatch(strBody))
                         {
                             bolResult = true;
@@ -525,6 +526,7 @@ namespace smartfind
                 string FormattedDate;
                 double dlength;
                 string s;
+                int tentativi = 0;
 
                 // Formata la data
                 FormattedDate = global::Microsoft.VisualBasic.Strings.Format(global::Microsoft.VisualBasic.DateAndTime.Now, "yyyy-MM-dd HH:mm:ss");
@@ -542,6 +544,8 @@ namespace smartfind
                     catch (global::System.Exception ex)
                     {
                         s = "Log Files " + logFile.ToString() + ".log " + logMessage;
+                        // il log non si puo' creare: da qui i messaggi vanno solo a video
+                        opzLog = null;
                         System.Diagnostics.EventLog.WriteEntry(smartfind.My.MyProject.Application.Info.AssemblyName.ToString(), s, System.Diagnostics.EventLogEntryType.Information);
                         ExceptionMager(ex, s);
                         return;
@@ -569,7 +573,7 @@ namespace smartfind
                                 System.Threading.Thread.Sleep(100);
                             }
                         }
-                        while (true);
+                        while (++tentativi < 300);
                     }
                 }
                 catch (global::System.Exception)
@@ -578,6 +582,7 @@ namespace smartfind
                 }
 
                 // Aggiunge il contenuto alla fine del file di Log
+                tentativi = 0;
                 do 
                 {
                     try
@@ -595,7 +600,7 @@ namespace smartfind
                         System.Threading.Thread.Sleep(10);
                     }
                 }
-                while (true);
+                while (++tentativi < 300);
             }
         }
 

@@ -91,8 +91,8 @@ namespace smartfind.Tests
         {
             Write("a.log", "code 42 error");
             Write("b.log", "code error");
-            var output = Run("*.log", "*code \\d+");
-            global::Xunit.Assert.Equal(1, Count(output, "FOUND Exp code \\d+"));
+            var output = Run("*.log", "*Code \\d+");
+            global::Xunit.Assert.Equal(1, Count(output, "FOUND Exp Code \\d+"));
             global::Xunit.Assert.Contains("a.log n.1", output);
             global::Xunit.Assert.Contains("N. Files to Find : 1", output);
         }
@@ -100,7 +100,7 @@ namespace smartfind.Tests
         [global::Xunit.Fact]
         public void DictionaryLinesArePlainTextOrExpressions()
         {
-            Write("dict.txt", "Zeta\n*al[f]a\n");
+            Write("dict.txt", "Zeta\n*Al[f]a\n");
             Write("a.log", "ZETA");
             Write("b.log", "alfa");
             Write("c.log", "beta");
@@ -109,7 +109,7 @@ namespace smartfind.Tests
             global::Xunit.Assert.Contains("a.log n.", output);
             global::Xunit.Assert.Contains("FOUND String Zeta", output);
             global::Xunit.Assert.Contains("b.log n.", output);
-            global::Xunit.Assert.Contains("FOUND Exp al[f]a", output);
+            global::Xunit.Assert.Contains("FOUND Exp Al[f]a", output);
             global::Xunit.Assert.Contains("N. Files to Find : 2", output);
         }
 
@@ -140,6 +140,11 @@ namespace smartfind.Tests
             Write(global::System.IO.Path.Combine("logs", "keep.txt"), "");
             Run("*.txt", "error", "-L=" + global::System.IO.Path.Combine(dir, "logs"));
             global::Xunit.Assert.True(Exists(global::System.IO.Path.Combine("logs", logName)));
+
+            // una cartella di log che non c'e': l'errore si mostra una volta e la ricerca continua
+            var output = Run("*.txt", "error", "-L=" + global::System.IO.Path.Combine(dir, "missing"));
+            global::Xunit.Assert.Equal(1, Count(output, "ECCEZIONE"));
+            global::Xunit.Assert.Contains("Total Files: 1", output);
         }
 
         [global::Xunit.Fact]
