@@ -547,7 +547,7 @@ namespace smartfind
                         // il log non si puo' creare: da qui i messaggi vanno solo a video
                         opzLog = null;
                         System.Diagnostics.EventLog.WriteEntry(smartfind.My.MyProject.Application.Info.AssemblyName.ToString(), s, System.Diagnostics.EventLogEntryType.Information);
-                        ExceptionMager(ex, s);
+                        ExceptionManager(ex, s);
                         return;
                     }
                 }
@@ -615,9 +615,9 @@ namespace smartfind
             return Oggi;
         }
 
-        public static bool ExceptionMager(global::System.Exception ex, string strNote)
+        public static bool ExceptionManager(global::System.Exception ex, string strNote)
         {
-            bool ExceptionMager = default;
+            bool ExceptionManager = default;
             string strMessaggio;
             strMessaggio = "ECCEZIONE " + strNote + " -- Error=" + ex.Message + " " + ex.StackTrace;
 
@@ -626,7 +626,7 @@ namespace smartfind
 
             // Attende
             System.Threading.Thread.Sleep(3000);
-            return ExceptionMager;
+            return ExceptionManager;
         }
     }
 }
