@@ -83,9 +83,9 @@ namespace smartfind
             global::System.Collections.Generic.List<string> filesToProc;
             try
             {
-                tmp = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Year).PadLeft(4, global::Microsoft.VisualBasic.CompilerServices.Conversions.ToChar("0"));
-                tmp += global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Month).PadLeft(2, global::Microsoft.VisualBasic.CompilerServices.Conversions.ToChar("0"));
-                strOggi = tmp + global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Day).PadLeft(2, global::Microsoft.VisualBasic.CompilerServices.Conversions.ToChar("0"));
+                tmp = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Year).PadLeft(4, '0');
+                tmp += global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Month).PadLeft(2, '0');
+                strOggi = tmp + global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.DateAndTime.Now.Day).PadLeft(2, '0');
                 if (ARGS.Length < 2)
                 {
                     System.Console.WriteLine("Find Text in Files");
@@ -104,29 +104,29 @@ namespace smartfind
                     System.Console.WriteLine("   -B        Big Files over 2 Mb, value MB (-B=10 up to 10Mb)");
                     return;
                 }
-                strPath = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(global::Microsoft.VisualBasic.FileSystem.CurDir());
+                strPath = global::Microsoft.VisualBasic.FileSystem.CurDir();
                 if (!strPath.EndsWith(@"\"))
                     strPath += @"\";
-                strFiles = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ARGS.GetValue(0));
-                strSearch = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(ARGS.GetValue(1));
+                strFiles = ARGS[0];
+                strSearch = ARGS[1];
                 // Per ogni opzione controlla
                 foreach (var argo in ARGS)
                 {
-                    if (argo.ToString().StartsWith("-") & argo.ToString().Length > 1)
+                    if (argo.StartsWith("-") & argo.Length > 1)
                     {
-                        tmp = argo.ToString().Substring(0, 2);
-                        switch (tmp ?? "")
+                        tmp = argo.Substring(0, 2);
+                        switch (tmp)
                         {
                             case "-D":
                                 {
-                                    opzDelete = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(argo);
+                                    opzDelete = argo;
                                     break;
                                 }
 
                             case "-F":
                                 {
-                                    opzDict = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(argo);
-                                    if (argo.ToString().Contains("="))
+                                    opzDict = argo;
+                                    if (argo.Contains("="))
                                     {
                                         arOpz = global::Microsoft.VisualBasic.Strings.Split(argo, "=", -1, global::Microsoft.VisualBasic.CompareMethod.Binary);
                                         opzDict = arOpz[0];
@@ -141,8 +141,8 @@ namespace smartfind
 
                             case "-L":
                                 {
-                                    opzLog = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(argo);
-                                    if (argo.ToString().Contains("="))
+                                    opzLog = argo;
+                                    if (argo.Contains("="))
                                     {
                                         arOpz = global::Microsoft.VisualBasic.Strings.Split(argo, "=", -1, global::Microsoft.VisualBasic.CompareMethod.Binary);
                                         opzLog = arOpz[0];
@@ -154,8 +154,8 @@ namespace smartfind
 
                             case "-B":
                                 {
-                                    opzBig = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToString(argo);
-                                    if (argo.ToString().Contains("="))
+                                    opzBig = argo;
+                                    if (argo.Contains("="))
                                     {
                                         arOpz = global::Microsoft.VisualBasic.Strings.Split(argo, "=", -1, global::Microsoft.VisualBasic.CompareMethod.Binary);
                                         opzBig = arOpz[0];
@@ -171,7 +171,7 @@ namespace smartfind
 
                             default:
                                 {
-                                    System.Console.WriteLine(argo.ToString() + " OPZIONE NON RICONOSCIUTA");
+                                    System.Console.WriteLine(argo + " OPZIONE NON RICONOSCIUTA");
                                     return;
                                 }
                         }
@@ -472,9 +472,9 @@ namespace smartfind
                     strBody = myFile.ReadToEnd();
                     myFile.Close();
                     strBody = strBody.ToLowerInvariant();
-                    if (arg_Text.ToString().StartsWith("*"))
+                    if (arg_Text.StartsWith("*"))
                     {
-                        Pattern = arg_Text.ToString().Substring(1);
+                        Pattern = arg_Text.Substring(1);
                         re = new System.Text.RegularExpressions.Regex(Pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         if (re.IsMatch(strBody))
                         {
@@ -485,11 +485,11 @@ namespace smartfind
                     }
                     else
                     {
-                        bolResult = strBody.Contains(arg_Text.ToString().ToLowerInvariant());
+                        bolResult = strBody.Contains(arg_Text.ToLowerInvariant());
                         if (bolResult)
                         {
                             nFound = checked(nFound + 1L);
-                            Log(MakeFilePath(arg_FileName) + " n." + nFound.ToString() + " FOUND String " + arg_Text.ToString());
+                            Log(MakeFilePath(arg_FileName) + " n." + nFound.ToString() + " FOUND String " + arg_Text);
                         }
                     }
                 }
@@ -522,7 +522,7 @@ namespace smartfind
                 var DataLog = DataIso(global::Microsoft.VisualBasic.DateAndTime.Now).Substring(0, 8);
 
                 // Nome del file, senza Oggi, perche' gia messo
-                var logFile = opzLogPath + smartfind.My.MyProject.Application.Info.AssemblyName.ToString() + "_" + DataLog;
+                var logFile = opzLogPath + smartfind.My.MyProject.Application.Info.AssemblyName + "_" + DataLog;
                 string FormattedDate;
                 double dlength;
                 string s;
@@ -532,21 +532,21 @@ namespace smartfind
                 FormattedDate = global::Microsoft.VisualBasic.Strings.Format(global::Microsoft.VisualBasic.DateAndTime.Now, "yyyy-MM-dd HH:mm:ss");
 
                 // Se il file di Log non esiste lo crea
-                if (!System.IO.File.Exists(logFile.ToString() + ".log"))
+                if (!System.IO.File.Exists(logFile + ".log"))
                 {
                     try
                     {
-                        var sw = System.IO.File.AppendText(logFile.ToString() + ".log");
+                        var sw = System.IO.File.AppendText(logFile + ".log");
                         sw.WriteLine("{0}|{1}", FormattedDate, "");
                         sw.Flush();
                         sw.Close();
                     }
                     catch (global::System.Exception ex)
                     {
-                        s = "Log Files " + logFile.ToString() + ".log " + logMessage;
+                        s = "Log Files " + logFile + ".log " + logMessage;
                         // il log non si puo' creare: da qui i messaggi vanno solo a video
                         opzLog = null;
-                        System.Diagnostics.EventLog.WriteEntry(smartfind.My.MyProject.Application.Info.AssemblyName.ToString(), s, System.Diagnostics.EventLogEntryType.Information);
+                        System.Diagnostics.EventLog.WriteEntry(smartfind.My.MyProject.Application.Info.AssemblyName, s, System.Diagnostics.EventLogEntryType.Information);
                         ExceptionManager(ex, s);
                         return;
                     }
@@ -555,7 +555,7 @@ namespace smartfind
                 // se File di log troppo grande, lo chiude con un suffisso
                 try
                 {
-                    var fs = System.IO.File.OpenRead(logFile.ToString() + ".log");
+                    var fs = System.IO.File.OpenRead(logFile + ".log");
                     dlength = fs.Length;
                     fs.Dispose();
                     if (dlength > 5e+06)
@@ -565,7 +565,7 @@ namespace smartfind
                             System.Threading.Thread.Sleep(10);
                             try
                             {
-                                System.IO.File.Move(logFile.ToString() + ".log", logFile.ToString() + "_" + DataIso(global::Microsoft.VisualBasic.DateAndTime.Now) + ".log");
+                                System.IO.File.Move(logFile + ".log", logFile + "_" + DataIso(global::Microsoft.VisualBasic.DateAndTime.Now) + ".log");
                                 break;
                             }
                             catch (global::System.Exception)
@@ -587,7 +587,7 @@ namespace smartfind
                 {
                     try
                     {
-                        var sw = System.IO.File.AppendText(logFile.ToString() + ".log");
+                        var sw = System.IO.File.AppendText(logFile + ".log");
                         // Se viene passata una stringa per Procedura, dataora, messaggio (evento)
                         sw.WriteLine("{0}|{1}", FormattedDate, logMessage);
                         // Chiude e libera il testo
