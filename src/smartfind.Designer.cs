@@ -160,7 +160,7 @@ namespace smartfind
                                         arOpz = global::Microsoft.VisualBasic.Strings.Split(argo, "=", -1, global::Microsoft.VisualBasic.CompareMethod.Binary);
                                         opzBig = arOpz[0];
                                         if (string.IsNullOrEmpty(arOpz[1]))
-                                            opzBigValue = 2;
+                                            opzBigValue = MaxDimFile;
                                         else if (global::Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(arOpz[1]) > 0)
                                             opzBigValue = global::Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(arOpz[1]);
                                         FileMax = checked(opzBigValue * 1024000L);
